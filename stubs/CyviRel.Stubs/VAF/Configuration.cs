@@ -25,3 +25,31 @@ namespace CyviRel.VAF.Configuration
 		public UserLevel ChangeBy { get; set; }
 	}
 }
+
+namespace CyviRel.VAF.Configuration
+{
+	public enum ValidationFindingType
+	{
+		Warning,
+		Error
+	}
+
+	/// <summary>
+	/// One result of a configuration validation, shown to the administrator.
+	/// </summary>
+	public class ValidationFinding
+	{
+		public ValidationFinding(ValidationFindingType type, string path, string message)
+		{
+			Type = type;
+			Path = path;
+			Message = message;
+		}
+
+		public ValidationFindingType Type { get; }
+
+		public string Path { get; }
+
+		public string Message { get; }
+	}
+}

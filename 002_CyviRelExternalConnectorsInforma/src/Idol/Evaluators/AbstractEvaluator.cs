@@ -47,10 +47,10 @@ internal abstract class AbstractEvaluator
     }
 
     /// <summary>
-    /// Messages are routed to the provider under this request's context. Detailed verbosity is the
+    /// Messages are routed to the provider under this request's context. Debug verbosity is the
     /// default.
     /// </summary>
-    internal void AddMsg(string message, VerbosityOptions verbosityOfThisMsg = VerbosityOptions.Detailed)
+    internal void AddMsg(string message, VerbosityOptions verbosityOfThisMsg = VerbosityOptions.Debug)
     {
         Provider.AddMsg(RequestContext, message, verbosityOfThisMsg);
     }

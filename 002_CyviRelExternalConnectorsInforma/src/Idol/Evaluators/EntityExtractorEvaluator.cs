@@ -44,7 +44,7 @@ namespace CyviRel.ExternalConnectors.InformationExtractor.Idol.Evaluators
             // jobs that would each find nothing.
             if (string.IsNullOrWhiteSpace(plainText))
             {
-                AddMsg("Got no plaintext, continue.", VerbosityOptions.Progress);
+                AddMsg("Got no plaintext, continue.", VerbosityOptions.Information);
                 return jobs; 
             }
             // Configuration 

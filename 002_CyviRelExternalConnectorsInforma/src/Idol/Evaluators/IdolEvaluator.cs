@@ -48,7 +48,7 @@ namespace CyviRel.ExternalConnectors.InformationExtractor.Idol.Evaluators
             // Without plain text no grammar can match, so no jobs are created.
             if (string.IsNullOrWhiteSpace(plainText))
             {
-                AddMsg("Got no plain text, continue.", VerbosityOptions.Progress);
+                AddMsg("Got no plain text, continue.", VerbosityOptions.Information);
                 return jobs;
             }
             // This query is deferred, so it is evaluated again inside each job when the results
@@ -57,7 +57,7 @@ namespace CyviRel.ExternalConnectors.InformationExtractor.Idol.Evaluators
             if (!activeCustomMappings.Any())
                 return jobs;
 
-            AddMsg("Getting Grammar Tool output.", VerbosityOptions.Progress);
+            AddMsg("Getting Grammar Tool output.", VerbosityOptions.Information);
 
             // grammar rules are grouped by their IDOL configuration, i.e. which grammar files, which entities to extract etc. are grouped 
             // and resolved together in a single call
@@ -82,7 +82,7 @@ namespace CyviRel.ExternalConnectors.InformationExtractor.Idol.Evaluators
 
                     if (!File.Exists(fullGFPath))
                     {
-                        AddMsg($"Warning: A non-existing grammar file was cited in a rule: {gfm.GrammarFile} (expected to find it at {fullGFPath})", VerbosityOptions.Detailed);
+                        AddMsg($"Warning: A non-existing grammar file was cited in a rule: {gfm.GrammarFile} (expected to find it at {fullGFPath})", VerbosityOptions.Debug);
                         continue;
                     }
 
@@ -111,7 +111,7 @@ namespace CyviRel.ExternalConnectors.InformationExtractor.Idol.Evaluators
 
             if (grammarConfigurations.Count == 0)
             {
-                AddMsg("No Grammar rules to be evaluated.", VerbosityOptions.Progress);
+                AddMsg("No Grammar rules to be evaluated.", VerbosityOptions.Information);
                 return jobs;
             }
 
@@ -166,7 +166,7 @@ namespace CyviRel.ExternalConnectors.InformationExtractor.Idol.Evaluators
                                     // Blacklist
                                     if (propValue == null || Utils.ParseBlacklist(cm.Blacklist).Contains(propValue))
                                     {
-                                        AddMsg($"Grammar Tool blocked suggestion for entity \"{entityName}\", mapped as \"{cm.TargetName}\": {propValue}", VerbosityOptions.Progress);
+                                        AddMsg($"Grammar Tool blocked suggestion for entity \"{entityName}\", mapped as \"{cm.TargetName}\": {propValue}", VerbosityOptions.Information);
                                         continue;
                                     }
 
@@ -216,11 +216,11 @@ namespace CyviRel.ExternalConnectors.InformationExtractor.Idol.Evaluators
                                     // log sensitive info only if explicitly requested
                                     if (LogSensitiveInformation) 
                                     {
-                                        AddMsg($"Grammar Tool suggesting entity \"{entityName}\", map as \"{cm.TargetName}\" = \"{propValue}\" ({confidence})", VerbosityOptions.Minimal);
+                                        AddMsg($"Grammar Tool suggesting entity \"{entityName}\", map as \"{cm.TargetName}\" = \"{propValue}\" ({confidence})", VerbosityOptions.Information);
                                     }
                                     else
                                     {
-                                        AddMsg($"Grammar Tool suggesting entity \"{entityName}\", map as \"{cm.TargetName}\"", VerbosityOptions.Minimal);
+                                        AddMsg($"Grammar Tool suggesting entity \"{entityName}\", map as \"{cm.TargetName}\"", VerbosityOptions.Information);
                                     }
                                 }
                             }

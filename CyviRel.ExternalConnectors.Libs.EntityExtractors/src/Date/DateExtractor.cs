@@ -61,12 +61,13 @@ namespace CyviRel.ExternalConnectors.Libs.EntityExtractors.Date
 		}
 
 		/// <summary>
-		/// Any of the forms above and ISO "2024-01-05". Language "fi" limits the search to Finnish
+		/// Any of the forms above and ISO "2024-01-05". Language "fi" (any case) limits the search to Finnish
 		/// forms and ISO, "en" to English forms and ISO; any other code (e.g. "un") uses all forms.
 		/// </summary>
 		public List<EntityAnnotation> ExtractAnyDates(string text, string language, string targetName, double confidence)
 		{
-			var forms = language == "fi" ? DateForms.Finnish : language == "en" ? DateForms.English : DateForms.All;
+			var lang = (language ?? "").ToLowerInvariant();
+			var forms = lang == "fi" ? DateForms.Finnish : lang == "en" ? DateForms.English : DateForms.All;
 			return Extract(text, targetName, new EntityExtractionOptions { Confidence = confidence }, forms);
 		}
 

@@ -11,6 +11,7 @@ using CyviRel.ExternalConnectors.Libs.EntityExtractors;
 using CyviRel.ExternalConnectors.Libs.EntityExtractors.Eduction;
 using CyviRel.ExternalConnectors.Libs.EntityExtractors.Model;
 using CyviRel.ExternalConnectors.Libs.EntityExtractors.Normalization;
+using CyviRel.ExternalConnectors.Libs.FlaggedFeatures;
 using CyviRel.SimpleLog;
 
 namespace CyviRel.ExternalConnectors.InformationExtractor.Idol.Evaluators
@@ -40,6 +41,7 @@ namespace CyviRel.ExternalConnectors.InformationExtractor.Idol.Evaluators
             eductionRunner = new IdolEductionRunner(logMessageDelegate, TimeoutInSeconds, ConfidenceDefault, IdolIntelligenceProvider.IdolSourceName);
             normalizer = new Normalizer(logMessageDelegate);
             ResolvedGrammarInfoExtractorToolPath = resolvedGrammarInfoExtractorToolPath;
+            LogSensitiveInformation = new ApplicationFlaggedFeatures(provider.ApplicationContext).SensitiveLogMessages;
         }
 
         internal override IEnumerable<EvaluatorJob> GetJobs(string plainText, OriginalFilePathInformation originalFilePathInfo, CultureInfo cultureInfo)

@@ -54,9 +54,10 @@ namespace CyviRel.ExternalConnectors.InformationExtractor.Idol.Evaluators
             var looseUsDatesEnabled = false;
             var arbitraryDatesEnabled = false;
 
-            // This single variable is shared by the Organization and Date groups, and the job
-            // lambdas capture the variable, not its value. Every job therefore runs with whichever
-            // group's policy was assigned last in the loop.
+            // Each group has its own variable, because the job lambdas capture the variable, not
+            // its value: organization jobs use the Organization group's policy and date jobs the
+            // Date group's.
+            var orgFilterPolicy = MetadataSuggestionFilteringPolicyDef.Unfiltered;
             var filterPolicy = MetadataSuggestionFilteringPolicyDef.Unfiltered;  
             var longUsDatesCustomMapping = new CustomMapping();
             var finnishDatesCustomMapping = new CustomMapping();
@@ -75,7 +76,7 @@ namespace CyviRel.ExternalConnectors.InformationExtractor.Idol.Evaluators
                 // "Organization" mapping in built-in rules
                 if (gfmg.TargetName == "Organization")
                 {
-                    filterPolicy = gfmg.MetadataSuggestionFilteringPolicy;
+                    orgFilterPolicy = gfmg.MetadataSuggestionFilteringPolicy;
                    foreach (var gfm in gfmg.GrammarFileMappings)
                     {
                         // Only the first mf_builtin_orgs entry decides whether organization
@@ -129,7 +130,7 @@ namespace CyviRel.ExternalConnectors.InformationExtractor.Idol.Evaluators
                 jobs.Add(new EvaluatorJob("Built-in orgs", nameof(EntityExtractorEvaluator), () =>
                 {
                     var results = entityExtractor.ExtractEntities(plainText, originalFilePathInfo.FilePathWithFilename, cultureInfo);
-                    return MapToFilterableAnnotations(results, filterPolicy);
+                    return MapToFilterableAnnotations(results, orgFilterPolicy);
                 }));
             }
 

@@ -94,7 +94,7 @@ namespace CyviRel.ExternalConnectors.InformationExtractor.Idol
                                                 break;
                                             }
                                             if (isOrganizationAnnotation &&
-                                                OrganizationKeywordUtils.IsSuffix(valueListItem.Substring(annotation.Text.Length).Trim(), false))
+                                                OrganizationKeywordUtils.IsSuffix(valueListItem.Substring(occurrence.Text.Length).Trim(), false))
                                             {
                                                 matching.Add(valueListItem);
                                             }

@@ -89,17 +89,12 @@ namespace CyviRel.Extensibility.Framework.IntelligenceServices
 	using CyviRel.Extensibility.Framework.Applications;
 
 	/// <summary>
-	/// A service that builds one provider from its configuration. The server loads and validates
-	/// the configuration, constructs the provider and sends it requests.
+	/// What every service of a vault application has: its application, the application's context,
+	/// its name and GUID.
 	/// </summary>
-	public abstract class ApplicationExtensionService<TProvider, TConfig> : IService
+	public abstract class ServiceBase : IService
 	{
-		/// <summary>
-		/// The most recently constructed provider; null until one is built or after it is disposed.
-		/// </summary>
-		protected TProvider activeProviderCanBeNull;
-
-		protected ApplicationExtensionService(IOperationContext operationContext, VaultApplication vaultApplication)
+		protected ServiceBase(VaultApplication vaultApplication)
 		{
 			VaultApplication = vaultApplication;
 		}
@@ -111,6 +106,23 @@ namespace CyviRel.Extensibility.Framework.IntelligenceServices
 		public abstract string Name { get; }
 
 		public abstract Guid Guid { get; }
+	}
+
+	/// <summary>
+	/// A service that builds one provider from its configuration. The server loads and validates
+	/// the configuration, constructs the provider and sends it requests.
+	/// </summary>
+	public abstract class ApplicationExtensionService<TProvider, TConfig> : ServiceBase
+	{
+		/// <summary>
+		/// The most recently constructed provider; null until one is built or after it is disposed.
+		/// </summary>
+		protected TProvider activeProviderCanBeNull;
+
+		protected ApplicationExtensionService(IOperationContext operationContext, VaultApplication vaultApplication)
+			: base(vaultApplication)
+		{
+		}
 
 		protected abstract string ExtensionInstanceId { get; }
 
@@ -161,20 +173,12 @@ namespace CyviRel.Extensibility.Framework.IntelligenceServices
 	/// A service with any number of configured instances, each run as a component. Its
 	/// configuration JSON is an object of instance id to instance configuration.
 	/// </summary>
-	public abstract class MultiInstanceIntelligenceComponentService<TConfig> : IService, IApplicationExtensionService
+	public abstract class MultiInstanceIntelligenceComponentService<TConfig> : ServiceBase, IApplicationExtensionService
 	{
 		protected MultiInstanceIntelligenceComponentService(IOperationContext operationContext, VaultApplication vaultApplication)
+			: base(vaultApplication)
 		{
-			VaultApplication = vaultApplication;
 		}
-
-		public VaultApplication VaultApplication { get; }
-
-		public IApplicationContext ApplicationContext => VaultApplication.ApplicationContext;
-
-		public abstract string Name { get; }
-
-		public abstract Guid Guid { get; }
 
 		public Dictionary<string, ConfigurableIntelligenceComponent<TConfig>> Components { get; } = new Dictionary<string, ConfigurableIntelligenceComponent<TConfig>>();
 

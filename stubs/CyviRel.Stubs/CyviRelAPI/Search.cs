@@ -47,7 +47,6 @@ namespace CyviRelAPI
 	[Flags]
 	public enum MFSearchFlags
 	{
-		MFSearchFlagNone = 0,
 		MFSearchFlagDisableRelevancyRanking = 32
 	}
 
@@ -138,8 +137,7 @@ namespace CyviRelAPI
 		public TypedValue TypedValue { get; } = new TypedValue();
 
 		/// <summary>
-		/// Compares the value that the expression gave with the condition's value. A list of
-		/// lookups equals a value when it holds that item.
+		/// Compares the value that the expression gave with the condition's value.
 		/// </summary>
 		internal bool IsMetBy(object actual)
 		{
@@ -147,9 +145,7 @@ namespace CyviRelAPI
 			switch (ConditionType)
 			{
 				case MFConditionType.MFConditionTypeEqual:
-					return actual is IEnumerable<int> ids
-						? ids.Contains(Convert.ToInt32(expected))
-						: Equals(actual, Convert.ChangeType(expected, actual.GetType()));
+					return Equals(actual, Convert.ChangeType(expected, actual.GetType()));
 				case MFConditionType.MFConditionTypeGreaterThanOrEqual:
 					return Comparer.Default.Compare(actual, Convert.ChangeType(expected, actual.GetType())) >= 0;
 				case MFConditionType.MFConditionTypeStartsWithAtWordBoundary:
@@ -174,8 +170,6 @@ namespace CyviRelAPI
 	public class SearchConditions : IEnumerable<SearchCondition>
 	{
 		private readonly List<SearchCondition> conditions = new List<SearchCondition>();
-
-		public int Count => conditions.Count;
 
 		/// <summary>
 		/// Adds a condition at a 1-based index; -1 adds it last.

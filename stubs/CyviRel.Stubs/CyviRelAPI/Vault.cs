@@ -26,8 +26,6 @@ namespace CyviRelAPI
 	{
 		public int ID { get; set; }
 
-		public string Name { get; set; }
-
 		public MFDataType DataType { get; set; }
 
 		public int ValueList { get; set; }
@@ -234,8 +232,6 @@ namespace CyviRelAPI
 					return o.ID / expression.Id;
 				case ExpressionKind.Property when expression.Id == (int)MFBuiltInPropertyDef.MFBuiltInPropertyDefLastModified:
 					return o.LastModified;
-				case ExpressionKind.Property:
-					return o.Properties.TryGetValue(expression.Id, out var ids) ? ids : new List<int>();
 			}
 			throw new NotSupportedException("Object search by " + expression.Kind);
 		}

@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using CyviRel.Extensibility.Applications;
-using CyviRel.Extensibility.Terminologies;
 
 namespace CyviRel.Extensibility.IntelligenceServices
 {
@@ -17,9 +16,6 @@ namespace CyviRel.Extensibility.IntelligenceServices
 
 	public interface IMetadataExtractorComponent
 	{
-		ITerminology GetTerminology(IOperationContext operationContext);
-
-		MetadataResult ExtractMetadata(IOperationContext operationContext, MetadataRequest request, OperationOptions operationOptions);
 	}
 
 	public class OperationOptions
@@ -167,7 +163,7 @@ namespace CyviRel.Extensibility.Framework.IntelligenceServices
 
 		public DateTime MostRecentAccessDateTime { get; private set; } = DateTime.Now;
 
-		public int QueueLength { get; set; } = 20;
+		public int QueueLength { get; } = 20;
 
 		public IEnumerable<IntelligenceServiceDashboardMessage> MsgQueue
 		{

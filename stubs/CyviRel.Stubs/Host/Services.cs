@@ -28,20 +28,11 @@ namespace CyviRel.Extensibility.Framework.Applications
 		{
 			ExtensionType = extensionType;
 			InstanceId = instanceId;
-			Name = name;
-			Description = description;
-			Group = group;
 		}
 
 		public string ExtensionType { get; }
 
 		public string InstanceId { get; }
-
-		public string Name { get; }
-
-		public string Description { get; }
-
-		public string Group { get; }
 	}
 
 	/// <summary>
@@ -49,12 +40,6 @@ namespace CyviRel.Extensibility.Framework.Applications
 	/// </summary>
 	public class ApplicationExtension
 	{
-		public ApplicationExtension(string instanceId)
-		{
-			InstanceId = instanceId;
-		}
-
-		public string InstanceId { get; }
 	}
 
 	/// <summary>
@@ -63,7 +48,7 @@ namespace CyviRel.Extensibility.Framework.Applications
 	/// </summary>
 	public class ApplicationExtensionWrapper<T> : ApplicationExtension, IIntelligenceProvider where T : IIntelligenceProvider
 	{
-		public ApplicationExtensionWrapper(T extension, string instanceId) : base(instanceId)
+		public ApplicationExtensionWrapper(T extension, string instanceId)
 		{
 			Extension = extension;
 		}
@@ -78,9 +63,6 @@ namespace CyviRel.Extensibility.Framework.Applications
 
 	public interface IApplicationExtensionService
 	{
-		IEnumerable<ExtensionInfo> GetExtensionInfos(string extensionType);
-
-		ApplicationExtension GetExtension(string extensionType, string instanceId, object configuration);
 	}
 }
 

@@ -38,14 +38,12 @@ namespace CyviRel.Extensibility.Framework.Terminologies
 	}
 
 	/// <summary>
-	/// A terminology that starts with the terms of the one it is built on, if any.
+	/// A terminology that a service fills with its terms.
 	/// </summary>
 	public class TerminologyRaw : ITerminology
 	{
 		public TerminologyRaw(ITerminology baseTerminology)
 		{
-			if (baseTerminology != null)
-				Thesaurus.RootTerms.AddRange(baseTerminology.Thesaurus.RootTerms);
 		}
 
 		public Thesaurus Thesaurus { get; } = new Thesaurus();

@@ -30,8 +30,7 @@ namespace CyviRel.VAF.Configuration
 {
 	public enum ValidationFindingType
 	{
-		Warning,
-		Error
+		Warning
 	}
 
 	/// <summary>

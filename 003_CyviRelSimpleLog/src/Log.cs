@@ -140,9 +140,9 @@ namespace CyviRel.SimpleLog
 			var logFilename = LogFilename;
 			if (this.LogOptions == LogOptions.TextFile)
 			{
-				// A blank path at construction leaves filename and extension empty, yet rollover
-				// still yields a name like "-2024-01-31", so this only stops the no-rollover case.
-				if (string.IsNullOrWhiteSpace(logFilename))
+				// A blank path at construction leaves filename and extension empty. The path itself
+				// is checked, as rollover would still yield a name like "-2024-01-31".
+				if (string.IsNullOrWhiteSpace(this.filename + this.fileExtension))
 				{
 					return; // Cannot write
 				}

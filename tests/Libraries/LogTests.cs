@@ -42,6 +42,14 @@ namespace CyviRel.Tests.Libraries
 		}
 
 		[Fact]
+		public void BlankPathWritesNoFileEvenWithRollover()
+		{
+			var log = new Log("", LogOptions.TextFile) { EnableLogRollover = true };
+			log.AddMsg("nowhere", VerbosityOptions.Error);
+			Assert.False(File.Exists(log.LogFilename));
+		}
+
+		[Fact]
 		public void RolloverInsertsDateBeforeExtension()
 		{
 			var dir = Path.GetTempPath();

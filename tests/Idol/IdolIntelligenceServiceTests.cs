@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using CyviRel.Extensibility.IntelligenceServices;
 using CyviRel.ExternalConnectors.InformationExtractor.Idol;
 using CyviRel.ExternalConnectors.InformationExtractor.Shared.Idol.Configuration;
+using CyviRel.ExternalConnectors.Libs.EntityExtractors.Model;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -97,9 +99,44 @@ namespace CyviRel.Tests.Idol
 		}
 
 		[Fact]
+		public void EachGroupKeepsItsOwnFilteringPolicy()
+		{
+			var suggestions = Extract("Acme Widgets Ltd and Nokia Oyj signed on January 5, 2024 and March 1, 2024.",
+				c => c["customConfiguration"]["grammarFileMappingGroups"][0]["metadataSuggestionFilteringPolicy"] = JObject.Parse("{maxSuggestionsPerTerm: 1}"));
+
+			Assert.Single(suggestions["Organization"]);
+			Assert.Equal(2, suggestions["Date"].Count());
+		}
+
+		[Fact]
+		public void GrammarRulesCitingOneEntityTakeOnlyTheirOwnHits()
+		{
+			// The tangible "-" of the second target keeps the tool from cutting the IBAN out of "-FI21".
+			var suggestions = Extract("Pay to -FI21 1234 5600 0007 85 today.", c =>
+			{
+				c["declaration"]["suggestions"] = JArray.Parse("[{term: 'Number/Ibandn'}, {term: 'Number/Ibands'}]");
+				c["customConfiguration"]["grammarFileMappingGroups"] = JArray.Parse(
+					"[{targetName: 'Number/Ibandn', enabled: true, grammarFileMappings: [{grammarFile: 'sample.ecr', entityID: 'number/iban', enabled: true}]},"
+					+ " {targetName: 'Number/Ibands', enabled: true, grammarFileMappings: [{grammarFile: 'sample.ecr', entityID: 'number/iban', enabled: true, tangibleChars: '-'}]}]");
+			});
+
+			Assert.Equal(new[] { "FI21 1234 5600 0007 85" }, suggestions["Number/Ibandn"]);
+			Assert.Empty(suggestions["Number/Ibands"]);
+		}
+
+		[Fact]
 		public void OrganizationTakesTheVaultSpelling()
 		{
 			Assert.Equal(new[] { "Globex Corporation" }, Extract("We met Globex on Monday.")["Organization"]);
+
+			// An annotation text longer than the vault name that its occurrence found.
+			var host = new TestHost();
+			var annotation = new FilterableEntityAnnotation(new EntityAnnotation("Globex", "Organization", "test", 0, 6, 0.9), null) { Text = "Globex International Holdings" };
+			var declaration = new IntelligenceServiceDeclaration();
+			declaration.Suggestions.Add(new MetadataSuggestionDeclaration { Term = "Organization", PropertyDefId = 1020 });
+			new AnnotationLabeler(declaration, new Dictionary<string, IEnumerable<string>>())
+				.ReviseAnnotationLabel(new[] { annotation }, host.OperationContext, new MetadataRequest("a.txt", "Globex"), new HashSet<string> { "Organization" });
+			Assert.Equal("Globex Corporation", annotation.Text);
 		}
 	}
 }

@@ -133,13 +133,16 @@ namespace CyviRel.ExternalConnectors.InformationExtractor.Idol.Evaluators
                         //   by multiple other grammar files and since they can also cite different entities from that grammar file,
                         //   a configured rule may receive entities from other rules as well 
                         // - thus we must match the configured entities with the respective annotations in the results
-                        foreach (var cm in activeCustomMappings)
+                        // Only the rules grouped into this job (its target name and tangible
+                        // characters) take its output; the other rules have jobs of their own.
+                        foreach (var cm in activeCustomMappings.Where(x => x.TargetName == kvp.Key.Item1))
                         {
                             foreach (var gfm in cm.GrammarFileMappings)
                             {
                                 // Built-in grammar rules are left to the entity extractor
                                 // evaluator and never mapped here.
-                                if (!gfm.Enabled || gfm.GrammarFile.StartsWith("mf_builtin"))
+                                if (!gfm.Enabled || gfm.GrammarFile.StartsWith("mf_builtin")
+                                    || (string.IsNullOrEmpty(gfm.TangibleChars) ? "" : String.Concat(gfm.TangibleChars.OrderBy(c => c))) != kvp.Key.Item2)
                                     continue;
 
                                 var equivalence = false;

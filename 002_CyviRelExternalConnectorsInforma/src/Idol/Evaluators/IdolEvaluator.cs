@@ -80,7 +80,7 @@ namespace CyviRel.ExternalConnectors.InformationExtractor.Idol.Evaluators
 
                     // The characters are sorted so that the same set written in any order gives
                     // one key. For example "b-a" becomes "-ab".
-                    var sortedTangibleChars = string.IsNullOrEmpty(gfm.TangibleChars) ? "" : String.Concat(gfm.TangibleChars.OrderBy(c => c));
+                    var sortedTangibleChars = SortTangibleChars(gfm.TangibleChars);
 
                     if (!File.Exists(fullGFPath))
                     {
@@ -142,7 +142,7 @@ namespace CyviRel.ExternalConnectors.InformationExtractor.Idol.Evaluators
                                 // Built-in grammar rules are left to the entity extractor
                                 // evaluator and never mapped here.
                                 if (!gfm.Enabled || gfm.GrammarFile.StartsWith("mf_builtin")
-                                    || (string.IsNullOrEmpty(gfm.TangibleChars) ? "" : String.Concat(gfm.TangibleChars.OrderBy(c => c))) != kvp.Key.Item2)
+                                    || SortTangibleChars(gfm.TangibleChars) != kvp.Key.Item2)
                                     continue;
 
                                 var equivalence = false;
@@ -233,6 +233,15 @@ namespace CyviRel.ExternalConnectors.InformationExtractor.Idol.Evaluators
                     }
                     return results;
                 }));
+        }
+
+        /// <summary>
+        /// The tangible characters in sorted order ("" for none), the part of a job's key that the
+        /// grouping and the mapping of its hits both compare.
+        /// </summary>
+        private static string SortTangibleChars(string tangibleChars)
+        {
+            return string.IsNullOrEmpty(tangibleChars) ? "" : String.Concat(tangibleChars.OrderBy(c => c));
         }
     }
 }

@@ -26,11 +26,10 @@ namespace CyviRel.ExternalConnectors.InformationExtractor.Idol.Evaluators
         public EntityExtractorEvaluator(IdolIntelligenceProvider provider, ExtractMetadataRequestContext requestContext, string language = "un", bool forceEnabled = false)
              : base(provider, requestContext, forceEnabled)
         {
-            AddMsgDelegate logMessageDelegate = AddMsg;
             // Organization extraction and date extraction both report under the entity extractor
             // source name.
             entityExtractor = new EntityExtractor(TimeoutInSeconds) {SourceName = IdolIntelligenceProvider.EntityExtractorSourceName};
-            dateExtractor = new DateExtractor(logMessageDelegate, TimeoutInSeconds, provider.CustomConfiguration.DefaultDateFormat, provider.CustomConfiguration.TryProcessing2DigitYears, ConfidenceDefault, IdolIntelligenceProvider.EntityExtractorSourceName);
+            dateExtractor = new DateExtractor(AddMsg, TimeoutInSeconds, provider.CustomConfiguration.DefaultDateFormat, provider.CustomConfiguration.TryProcessing2DigitYears, ConfidenceDefault, IdolIntelligenceProvider.EntityExtractorSourceName);
             documentLanguage = language;
         }
 
@@ -138,14 +137,14 @@ namespace CyviRel.ExternalConnectors.InformationExtractor.Idol.Evaluators
             {
                 jobs.Add(new EvaluatorJob("Built-in long US dates", nameof(EntityExtractorEvaluator), () =>
                 {
-                    var results1 = dateExtractor.ExtractLongUsDates( 
+                    var results = dateExtractor.ExtractLongUsDates( 
                         plainText,
                         longUsDatesCustomMapping.TargetName, new EntityExtractionOptions()
                         {
                             CultureInfo = cultureInfo, Blacklist = Utils.ParseBlacklist(longUsDatesCustomMapping.Blacklist), 
                             Confidence = longUsDatesCustomMapping.Confidence
                         });
-                    return MapToFilterableAnnotations(results1, filterPolicy, longUsDatesCustomMapping.NormalizeAs);
+                    return MapToFilterableAnnotations(results, filterPolicy, longUsDatesCustomMapping.NormalizeAs);
                 }));
             }
 
@@ -155,23 +154,23 @@ namespace CyviRel.ExternalConnectors.InformationExtractor.Idol.Evaluators
             {
                 jobs.Add(new EvaluatorJob("Built-in Finnish dates", nameof(EntityExtractorEvaluator), () =>
                 {
-                    var results1 = dateExtractor.ExtractFinnishDates(
+                    var results = dateExtractor.ExtractFinnishDates(
                         plainText,
                         finnishDatesCustomMapping.TargetName, new EntityExtractionOptions()
                         {
                             CultureInfo = cultureInfo, Blacklist = Utils.ParseBlacklist(finnishDatesCustomMapping.Blacklist), Confidence = finnishDatesCustomMapping.Confidence
                         });
-                    return MapToFilterableAnnotations(results1, filterPolicy, finnishDatesCustomMapping.NormalizeAs);
+                    return MapToFilterableAnnotations(results, filterPolicy, finnishDatesCustomMapping.NormalizeAs);
                 }));
                 jobs.Add(new EvaluatorJob("Built-in written Finnish dates", nameof(EntityExtractorEvaluator), () =>
                 {
-                    var results1 = dateExtractor.ExtractWrittenFinnishDates(
+                    var results = dateExtractor.ExtractWrittenFinnishDates(
                         plainText,
                         finnishDatesCustomMapping.TargetName, new EntityExtractionOptions()
                         {
                             CultureInfo = cultureInfo, Blacklist = Utils.ParseBlacklist(finnishDatesCustomMapping.Blacklist), Confidence = finnishDatesCustomMapping.Confidence
                         });
-                    return MapToFilterableAnnotations(results1, filterPolicy, finnishDatesCustomMapping.NormalizeAs);
+                    return MapToFilterableAnnotations(results, filterPolicy, finnishDatesCustomMapping.NormalizeAs);
                 }));
             }
 
@@ -179,14 +178,14 @@ namespace CyviRel.ExternalConnectors.InformationExtractor.Idol.Evaluators
             {
                 jobs.Add(new EvaluatorJob("Built-in loose US dates", nameof(EntityExtractorEvaluator), () =>
                 {
-                    var results1 = dateExtractor.ExtractLooseUsDates(
+                    var results = dateExtractor.ExtractLooseUsDates(
                         plainText,
                         looseUsDatesCustomMapping.TargetName, new EntityExtractionOptions()
                         {
                             CultureInfo = cultureInfo, Blacklist = Utils.ParseBlacklist(looseUsDatesCustomMapping.Blacklist), 
                             Confidence = looseUsDatesCustomMapping.Confidence
                         });
-                    return MapToFilterableAnnotations(results1, filterPolicy, looseUsDatesCustomMapping.NormalizeAs);
+                    return MapToFilterableAnnotations(results, filterPolicy, looseUsDatesCustomMapping.NormalizeAs);
                 }));
             }
 
@@ -197,10 +196,10 @@ namespace CyviRel.ExternalConnectors.InformationExtractor.Idol.Evaluators
                     // Arbitrary dates get the document language and confidence but no blacklist
                     // options. Their results are normalized with the generic Date code, not the
                     // mapping's NormalizeAs.
-                    var results1 = dateExtractor.ExtractAnyDates(
+                    var results = dateExtractor.ExtractAnyDates(
                         plainText, documentLanguage,
                         arbitraryDatesCustomMapping.TargetName, arbitraryDatesCustomMapping.Confidence);
-                    return MapToFilterableAnnotations(results1, filterPolicy, NormalizationCode.Date);
+                    return MapToFilterableAnnotations(results, filterPolicy, NormalizationCode.Date);
                 }));
             }
             return jobs;

@@ -133,19 +133,19 @@ namespace CyviRel.ExternalConnectors.InformationExtractor.Idol.Dashboard
             {
                 // The trailing space in the format separates the timestamp from the text after it.
                 string date = msg.DateTime.ToString("yyyy-MM-ddTHH:mm:ss ");
-                string type = msg.Message;
+                string text = msg.Message;
                 try
                 {
                     // Encoding happens before the replacements, so the inserted <br/> tags and
                     // space entities survive while any markup in the message text is neutralised.
                     date = WebUtility.HtmlEncode(date);
-                    type = WebUtility.HtmlEncode(type);
+                    text = WebUtility.HtmlEncode(text);
                     // Replace NewLine with <br/> so multiline messages aren't compressed
                     // Replace tabs with a set number of space entities, since the encoding causes tabs to be ignored
-                    type = type.Replace(Environment.NewLine, "<br/>");
+                    text = text.Replace(Environment.NewLine, "<br/>");
                     // One tab becomes four non-breaking spaces, since plain whitespace would
                     // collapse in the rendered HTML.
-                    type = type.Replace("\t", "&nbsp;&nbsp;&nbsp;&nbsp;");
+                    text = text.Replace("\t", "&nbsp;&nbsp;&nbsp;&nbsp;");
 
 
                     // Each message is a gray timestamp line above the black message text, followed
@@ -154,7 +154,7 @@ namespace CyviRel.ExternalConnectors.InformationExtractor.Idol.Dashboard
                         .Append(date)
                         .Append("</span><br/>")
                         .Append("<span style='color: black;'>")
-                        .Append(type)
+                        .Append(text)
                         .Append("</span></div><br/>");
                 }
                 catch (Exception)

@@ -32,7 +32,6 @@ namespace CyviRel.ExternalConnectors.InformationExtractor.Idol
 	        Occurrences = source.Occurrences.Select(t=> (EntityAnnotationOccurrence)t.Clone()).ToList();
 	        MdsPolicyDef = policyDef;
 	        NormalizationCode = normalizationCode;
-	        Occurrences = source.Occurrences.Select(t => (EntityAnnotationOccurrence)t.Clone()).ToList();
 	    }
 
 	    public FilterableEntityAnnotation(string text, string type, string source, int begin, int end, double confidence, MetadataSuggestionFilteringPolicyDef policyDef, string normalizationCode) : base(text, type, source, begin, end, confidence)

@@ -102,10 +102,9 @@ namespace CyviRel.ExternalConnectors.InformationExtractor.Idol.Evaluators
                     conf.Entities.Add(gfm.EntityID);
                     if (!string.IsNullOrEmpty(gfm.EquivalentEntityIDs))
                     {
-                        var ees = gfm.EquivalentEntityIDs.Split(new[] { ',' });
                         // Equivalent IDs are split on commas without trimming, so "a, b" adds " b"
                         // with its leading space.
-                        conf.Entities.UnionWith(ees);
+                        conf.Entities.UnionWith(gfm.EquivalentEntityIDs.Split(new[] { ',' }));
                     }
 
                 }

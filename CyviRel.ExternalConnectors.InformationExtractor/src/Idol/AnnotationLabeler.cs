@@ -149,8 +149,9 @@ namespace CyviRel.ExternalConnectors.InformationExtractor.Idol
             SearchConditions conditions = new SearchConditions();
             SearchCondition deletedCondition = new SearchCondition();
             deletedCondition.ConditionType = MFConditionType.MFConditionTypeEqual;
-            // Property 5 is set to false, so only items that are not marked deleted are returned.
-            deletedCondition.Expression.SetPropertyValueExpression(5, MFParentChildBehavior.MFParentChildBehaviorNone, null);
+            // The deleted property is set to false, so only items that are not marked deleted are
+            // returned.
+            deletedCondition.Expression.SetPropertyValueExpression((int)MFBuiltInPropertyDef.MFBuiltInPropertyDefDeleted, MFParentChildBehavior.MFParentChildBehaviorNone, null);
             deletedCondition.TypedValue.SetValue(MFDataType.MFDatatypeBoolean, false);
             conditions.Add(-1, deletedCondition);
             

@@ -26,11 +26,11 @@ namespace CyviRel.ExternalConnectors.InformationExtractor
 
             services.Add(new MatcherIntelligenceService(operationContext, this));
             services.Add(new IdolIntelligenceService(operationContext, this));
-            CustomEntityExtractorService s = new CustomEntityExtractorService(operationContext, this);
+            CustomEntityExtractorService customEntityExtractorService = new CustomEntityExtractorService(operationContext, this);
             // Components are loaded before the service joins the list, so Initialize never starts
             // it unloaded.
-            s.ReloadComponents(operationContext);
-            services.Add(s);
+            customEntityExtractorService.ReloadComponents(operationContext);
+            services.Add(customEntityExtractorService);
         }
 
         public override void Initialize(IOperationContext operationContext, IApplicationContext applicationContext)
